@@ -3,6 +3,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.IO;
+using Application = Microsoft.Office.Interop.Excel.Application;
 
 namespace DoInvoice
 {
@@ -32,6 +33,45 @@ namespace DoInvoice
             _xAp?.Quit();
             if (_xAp != null) Marshal.ReleaseComObject(_xAp);
             GC.Collect();
+        }
+
+        /// <summary>
+        /// Reads A1:K109 of the first sheet as Excel's 1-based array; null when the file can't be
+        /// read.
+        /// </summary>
+        internal object[,] ReadExcelData(string sFileName)
+        {
+            Workbooks xWbs = null;
+            Workbook xWb = null;
+            Worksheet xWs = null;
+            Range xRng = null;
+            try
+            {
+                // Excel操作
+                xWbs = _xAp.Workbooks;
+                xWb = xWbs.Open(sFileName);
+                xWs = xWb.Sheets[1];
+                xRng = xWs.Range["A1", "K109"];
+                return (object[,])xRng.Value;
+            }
+            catch
+            {
+                return null;
+            }
+            finally
+            {
+                // Excelワークブッククローズ
+                if (xWb != null) xWb.Close();
+
+                // COMリソース開放
+                if (xRng != null) Marshal.ReleaseComObject(xRng);
+                if (xWs != null) Marshal.ReleaseComObject(xWs);
+                if (xWb != null) Marshal.ReleaseComObject(xWb);
+                if (xWbs != null) Marshal.ReleaseComObject(xWbs);
+
+                // クリーンアップ
+                GC.Collect();
+            }
         }
 
         /// <summary>
