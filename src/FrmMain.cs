@@ -61,6 +61,7 @@ namespace DoInvoice
         {
             try
             {
+                e.Effect = DragDropEffects.Copy;
                 var sPath = (string[])e.Data.GetData(DataFormats.FileDrop, false);
                 TxtPath.Text = sPath[0];
             }

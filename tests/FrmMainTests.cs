@@ -114,6 +114,19 @@ namespace DoInvoice.Tests
         }
 
         [Fact]
+        public void DroppedFileIsAcceptedAndTaken()
+        {
+            var data = new DataObject(DataFormats.FileDrop, new[] { "/data/first.xlsx", "/data/second.xlsx" });
+            var enter = new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+            Call(PathBox, "OnDragEnter", enter);
+            Assert.Equal(DragDropEffects.Copy, enter.Effect);
+
+            PathBox.Text = string.Empty;
+            Call(PathBox, "OnDragDrop", new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.Copy));
+            Assert.Equal("/data/first.xlsx", PathBox.Text);
+        }
+
+        [Fact]
         public void PdfBatchWritesOnePdfPerFilledRow()
         {
             MakeData();
