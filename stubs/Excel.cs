@@ -83,8 +83,8 @@ namespace Microsoft.Office.Interop.Excel
         /// </summary>
         public void PrintOutEx()
         {
-            for (var r = _sheet.FirstRowNum; r <= _sheet.LastRowNum; r++)
-                foreach (var cell in _sheet.GetRow(r)?.Cells ?? new System.Collections.Generic.List<ICell>())
+            foreach (IRow row in _sheet)
+                foreach (var cell in row.Cells)
                 {
                     var value = Range.ValueOf(cell);
                     if (value != null)
