@@ -129,8 +129,8 @@ namespace DoInvoice
                 MessageBox.Show("指定されたファイルがありません。", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
             }
-            // Accepts any extension containing ".xls", which covers .xls, .xlsx and .xlsm.
-            if (Path.GetExtension(TxtPath.Text).IndexOf(".xls") == -1)
+            // Accepts any extension containing ".xls" in any case, which covers .xls, .xlsx and .xlsm.
+            if (Path.GetExtension(TxtPath.Text).IndexOf(".xls", StringComparison.OrdinalIgnoreCase) == -1)
             {
                 MessageBox.Show("Excelファイルではありません。", Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return false;
