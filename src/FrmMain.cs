@@ -204,9 +204,12 @@ namespace DoInvoice
                     // Example: column 2 "A01" and column 3 "Tanaka" give "A01_Tanaka"; with column
                     // 2 empty it is just "Tanaka".
                     var sPath = (oVl[i, 2] == null ? string.Empty : oVl[i, 2] + "_") + oVl[i, 3];
-                    // The timestamp has one-second resolution, so two rows giving the same name
-                    // within one second make File.Copy throw, since it does not overwrite.
-                    var sPjPath = Environment.CurrentDirectory + @"\Output\" + DateTime.Now.ToString("yyyyMMdd_HHmmss_") + sPath + ".xlsx";
+                    // The timestamp has one-second resolution, so a name whose PDF already stands
+                    // is made again once the second has turned, and no report is overwritten.
+                    string sPjPath;
+                    do
+                        sPjPath = Environment.CurrentDirectory + @"\Output\" + DateTime.Now.ToString("yyyyMMdd_HHmmss_") + sPath + ".xlsx";
+                    while (File.Exists(Path.ChangeExtension(sPjPath, "pdf")));
                     File.Copy(sTemplatePath, sPjPath);
                     if (!xHl.WriteReports(oVl, i, sPjPath))
                         throw new Exception(string.Empty);
