@@ -208,7 +208,7 @@ namespace DoInvoice
                     // is made again once the second has turned, and no report is overwritten.
                     string sPjPath;
                     do
-                        sPjPath = Environment.CurrentDirectory + @"\Output\" + DateTime.Now.ToString("yyyyMMdd_HHmmss_") + sPath + ".xlsx";
+                        sPjPath = Environment.CurrentDirectory + C_OUT_DIR + @"\" + DateTime.Now.ToString("yyyyMMdd_HHmmss_") + sPath + ".xlsx";
                     while (File.Exists(Path.ChangeExtension(sPjPath, "pdf")));
                     File.Copy(sTemplatePath, sPjPath);
                     if (!xHl.WriteReports(oVl, i, sPjPath))
